@@ -39,8 +39,11 @@ namespace Service
             var resAccessor = new StringResourcesProviderFactory().CreateResourceProvider(CultureInfo.InvariantCulture);
             ServiceName = resAccessor.GetString_Installer_ServiceName();
 
-            // Pins the constructing thread to the multithreaded apartment.
-            Thread.CurrentThread.SetApartmentState(ApartmentState.MTA);
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                // Pins the constructing thread to the multithreaded apartment.
+                Thread.CurrentThread.SetApartmentState(ApartmentState.MTA);
+            }
         }
 
         protected override void OnStart(string[] args)
@@ -52,9 +55,12 @@ namespace Service
             using (var assemblyResolver =
                    AppDomainCodeBaseAssemblyResolverFactory.CreateX64AssemblyResolver(_startupLogger))
             {
-                // Asks the service control manager for up to 20 minutes (1,200,000 ms) before it
-                // treats the start as hung.
-                RequestAdditionalTime((int) TimeSpan.FromMinutes(20).TotalMilliseconds);
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                {
+                    // Asks the service control manager for up to 20 minutes (1,200,000 ms) before it
+                    // treats the start as hung.
+                    RequestAdditionalTime((int) TimeSpan.FromMinutes(20).TotalMilliseconds);
+                }
 
                 var containerFactory = new StrictXmlOverridableLiteContainerFactory(new EmptyComponentLogger());
                 _startupContainer = new StartupEnvironmentContainer(containerFactory,

@@ -1,0 +1,9 @@
+namespace Common
+{
+    public static class Actions
+    {
+        public static void DoNothing<T>(T argument)
+        {
+        }
+    }
+}
