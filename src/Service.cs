@@ -96,9 +96,13 @@ namespace Service
             // disposed when the failure is reported.
             StopImplementation(
                 exception =>
-                    StartupEmergencyLogger
-                        .CreateDefault("KSE", "Daldario Security for Exchange Servers")
-                        .WriteException(exception));
+                {
+                    using (var emergencyLogger = StartupEmergencyLogger
+                               .CreateDefault("KSE", "Daldario Security for Exchange Servers"))
+                    {
+                        emergencyLogger.WriteException(exception);
+                    }
+                });
         }
 
         protected override void OnShutdown()
