@@ -98,7 +98,7 @@ namespace Service
                 exception =>
                 {
                     using (var emergencyLogger = StartupEmergencyLogger
-                               .CreateDefault("KSE", "Daldario Security for Exchange Servers"))
+                               .CreateDefault(Brand.EventSource, Brand.EventLogName))
                     {
                         emergencyLogger.WriteException(exception);
                     }
@@ -116,11 +116,11 @@ namespace Service
         private void CreateStartupLogger()
         {
             // The event log source is set up before the logger that writes to it is created.
-            EventLogCreator.EnsureEventLogConfigured("Daldario Security for Exchange Servers",
-                "KSE", "KSCM8");
+            EventLogCreator.EnsureEventLogConfigured(Brand.EventLogName,
+                Brand.EventSource, "KSCM8");
             _startupLogger =
-                StartupEmergencyLogger.CreateDefault("KSE",
-                    "Daldario Security for Exchange Servers");
+                StartupEmergencyLogger.CreateDefault(Brand.EventSource,
+                    Brand.EventLogName);
         }
 
         /// <summary>
